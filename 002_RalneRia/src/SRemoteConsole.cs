@@ -85,8 +85,8 @@ namespace RalneRia
         /// </summary>
         public static void StartLocal()
         {
-            // Unlike StartHost and StartClient, this does not create the RalneRiaRemoteConsole
-            // GameObject. Nothing here schedules Update for local mode.
+            _CheckRalneRiaRemoteConsoleGameObject();
+
             consoleNetworkType = SConsoleNetworkType.LOCAL;
 
             // The delegates are wired before the network starts, so events raised during start
