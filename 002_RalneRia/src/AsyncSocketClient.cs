@@ -12,6 +12,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 
 
@@ -133,21 +134,22 @@ namespace RalneRia
         public void ShoutDown()
         {
             // _socketClient is assigned only after a successful connect. Shutting down an
-            // unconnected client therefore only raises DISCONNECT_SERVER.
-            if (null != _socketClient)
+            // unconnected client therefore only raises DISCONNECT_SERVER. A receive callback and
+            // the caller can shut down at once, so only one of them takes the socket.
+            Socket socketClient = Interlocked.Exchange(ref _socketClient, null);
+            if (null != socketClient)
             {
                 try
                 {
                     // Shutdown can throw on a socket that is already disconnected. The exception
                     // is logged and Close still runs.
-                    _socketClient.Shutdown(SocketShutdown.Both);
+                    socketClient.Shutdown(SocketShutdown.Both);
                 }
                 catch (Exception e)
                 {
                     Debug.LogException(e);
                 }
-                _socketClient.Close();
-                _socketClient = null;
+                socketClient.Close();
                 _SystemLog(string.Format("DISCONNECT"));
             }
 
@@ -218,22 +220,35 @@ namespace RalneRia
 
             if (syncState != null)
             {
-                // EndReceive returns 0 when the remote side closes the connection, and that ends
-                // the session below.
-                int receiveSize = syncState.socket.EndReceive(asyncResult_);
-
-                if (receiveSize > 0)
+                try
                 {
-                    // The handler gets the shared buffer array itself. The next BeginReceive
-                    // refills that same array, so a handler that keeps the data must copy it
-                    // before returning.
-                    OnReceive(syncState.bufferByteArray);
+                    // EndReceive returns 0 when the remote side closes the connection, and that ends
+                    // the session below.
+                    int receiveSize = syncState.socket.EndReceive(asyncResult_);
 
-                    syncState.socket.BeginReceive(syncState.bufferByteArray, 0, syncState.bufferByteArray.Length, 0, new AsyncCallback(_ReceiveCallback), syncState);
+                    if (receiveSize > 0)
+                    {
+                        // The handler gets the shared buffer array itself. The next BeginReceive
+                        // refills that same array, so a handler that keeps the data must copy it
+                        // before returning.
+                        OnReceive(syncState.bufferByteArray);
+
+                        syncState.socket.BeginReceive(syncState.bufferByteArray, 0, syncState.bufferByteArray.Length, 0, new AsyncCallback(_ReceiveCallback), syncState);
+                    }
+                    else
+                    {
+                        ShoutDown();
+                    }
                 }
-                else
+                catch (Exception e)
                 {
-                    ShoutDown();
+                    Debug.LogException(e);
+                    // A connection that this side closed has nothing left to clean up.
+                    SocketException socketException = e as SocketException;
+                    if (socketException != null && socketException.SocketErrorCode != SocketError.OperationAborted)
+                    {
+                        ShoutDown();
+                    }
                 }
             }
         }

@@ -50,7 +50,7 @@ namespace RalneRia {
 		}
 
 		public void ShoutDown() {
-			foreach ( ClientInfoData clientInfoData in _clientInfoList ) {
+			foreach ( ClientInfoData clientInfoData in _clientInfoList.ToArray() ) {
 				if ( clientInfoData.socket == null ) {
 					continue;
 				}
@@ -93,40 +93,55 @@ namespace RalneRia {
 		private void _AcceptCallback( IAsyncResult _asyncResult ) {
 			Socket serverSocket = ( Socket )_asyncResult.AsyncState;
 			if ( serverSocket != null ) {
-				Socket clientSocket = serverSocket.EndAccept( _asyncResult );
-				if ( clientSocket != null ) {
-					ClientInfoData clientInfoData = new ClientInfoData();
-					clientInfoData.socket = clientSocket;
+				try {
+					Socket clientSocket = serverSocket.EndAccept( _asyncResult );
+					if ( clientSocket != null ) {
+						ClientInfoData clientInfoData = new ClientInfoData();
+						clientInfoData.socket = clientSocket;
 
-					_clientInfoList.Add( clientInfoData );
+						_clientInfoList.Add( clientInfoData );
 					
-					_ProcessNetworkEvent( NetworkEventType.COMPLETE_ACCEPT_CLIENT );
+						_ProcessNetworkEvent( NetworkEventType.COMPLETE_ACCEPT_CLIENT );
 					
-					clientSocket.BeginReceive( clientInfoData.byteArray, 0, clientInfoData.byteArray.Length, 0, new AsyncCallback( _ReceiveCallback ), clientInfoData );
-					if ( delegateOnSystemLog != null ) {
-						IPEndPoint remoteIPEndPoint = clientInfoData.socket.RemoteEndPoint as IPEndPoint;
-						String strIPEndPiont = String.Empty;
-						if ( remoteIPEndPoint != null ) {
-							strIPEndPiont = String.Format( "{0}:{1}", remoteIPEndPoint.Address, remoteIPEndPoint.Port );
+						clientSocket.BeginReceive( clientInfoData.byteArray, 0, clientInfoData.byteArray.Length, 0, new AsyncCallback( _ReceiveCallback ), clientInfoData );
+						if ( delegateOnSystemLog != null ) {
+							IPEndPoint remoteIPEndPoint = clientInfoData.socket.RemoteEndPoint as IPEndPoint;
+							String strIPEndPiont = String.Empty;
+							if ( remoteIPEndPoint != null ) {
+								strIPEndPiont = String.Format( "{0}:{1}", remoteIPEndPoint.Address, remoteIPEndPoint.Port );
+							}
+							delegateOnSystemLog( String.Format( "Accept Client {0}", strIPEndPiont ) );
 						}
-						delegateOnSystemLog( String.Format( "Accept Client {0}", strIPEndPiont ) );
 					}
-				}
 
-				serverSocket.BeginAccept( new AsyncCallback( _AcceptCallback ), _socketServer );
+					serverSocket.BeginAccept( new AsyncCallback( _AcceptCallback ), _socketServer );
+				}
+				catch( Exception exception ) {
+					Debug.LogException( exception );
+				}
 			}
 		}
 
 		private void _ReceiveCallback( IAsyncResult _asyncResult ) {
 			ClientInfoData clientInfoData = _asyncResult.AsyncState as ClientInfoData;
 			if ( clientInfoData != null ) {
-				Int32 _receiveSize = clientInfoData.socket.EndReceive( _asyncResult );
-				if ( _receiveSize > 0 ) {
-					OnReceive( clientInfoData.byteArray );
-					clientInfoData.socket.BeginReceive( clientInfoData.byteArray, 0, clientInfoData.byteArray.Length, 0, new AsyncCallback( _ReceiveCallback ), clientInfoData );
+				try {
+					Int32 _receiveSize = clientInfoData.socket.EndReceive( _asyncResult );
+					if ( _receiveSize > 0 ) {
+						OnReceive( clientInfoData.byteArray );
+						clientInfoData.socket.BeginReceive( clientInfoData.byteArray, 0, clientInfoData.byteArray.Length, 0, new AsyncCallback( _ReceiveCallback ), clientInfoData );
+					}
+					else {
+						_RemoveClient( clientInfoData );
+					}
 				}
-				else {
-					_RemoveClient( clientInfoData );
+				catch( Exception exception ) {
+					Debug.LogException( exception );
+					// A connection that this side closed has nothing left to clean up.
+					SocketException socketException = exception as SocketException;
+					if ( socketException != null && socketException.SocketErrorCode != SocketError.OperationAborted ) {
+						_RemoveClient( clientInfoData );
+					}
 				}
 			}
 		}

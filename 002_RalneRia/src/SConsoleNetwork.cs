@@ -19,8 +19,8 @@ namespace RalneRia {
 		private Single _lastSendTimeS = 0.0f;
 		
 		// Pause
-		private Boolean _isPause = false;
-		private Boolean _canStep = false;
+		private volatile Boolean _isPause = false;
+		private volatile Boolean _canStep = false;
 		private Boolean _errorPause = false;
 		
 		private SConsoleType _consoleType;
