@@ -1,0 +1,2 @@
+// The scripts and the engine keep static state, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
