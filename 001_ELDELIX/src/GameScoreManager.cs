@@ -117,7 +117,7 @@ public class GameScoreManager : MonoBehaviour {
 			coins += (int) (0.5f * antiAirGun.Health * currentMission);
 			coinsLabel.text = coins.ToString();
 			UserDB.AddCoins( coins );
-			UserDB.SetLevelAchievement( currentMission + 1, starCounter, gameTime );
+			UserDB.SetLevelAchievement( currentMission, starCounter, gameTime );
 
 		}
 	}

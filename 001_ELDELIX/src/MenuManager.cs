@@ -44,8 +44,7 @@ public class MenuManager : MonoBehaviour
 	{
 		missionPanel.SetActive( true );
 		mainPanel.SetActive( false );
-		// Uses the count cached in Start, which is not re-read after a level is chosen here.
-		currentMissionLabel.text = "x " + warplaneLimitMission.ToString();
+		currentMissionLabel.text = "x " + UserDB.WarPlaneLimitMission().ToString();
 	}
 	public void ShowGames() {
 		Application.OpenURL ("https://play.google.com/store/apps/developer?id=ExampleStudio");

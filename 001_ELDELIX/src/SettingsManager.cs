@@ -133,8 +133,8 @@ public class SettingsManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Refunds at the current upgradeCost, which UpdateUpgradeCost has already raised by the last
-	/// purchase, so undoing a step can return a different amount than was paid for it.
+	/// Steps back first, so the price that UpdateUpgradeCost gives is the one the undone step
+	/// cost, and refunds that.
 	/// </summary>
 	private void HPDownClick()
 	{
@@ -142,11 +142,11 @@ public class SettingsManager : MonoBehaviour
 		// Only steps bought in this visit can be undone; the saved level is the floor.
 		if(tmphpLevel > hpLevel)
 		{
-			coinsSpending -= upgradeCost;
-			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 			tmphpLevel -= 1/maxLevel;
 			uiHP.SetLevelBack(tmphpLevel);
 			UpdateUpgradeCost();
+			coinsSpending -= upgradeCost;
+			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 		}
 
 	}
@@ -173,7 +173,7 @@ public class SettingsManager : MonoBehaviour
 		
 		if(tmppwLevel > pwLevel)
 		{
-			coinsSpending -= upgradeCost;	uiCoins.text = (coinsAmount-coinsSpending).ToString();	tmppwLevel -= 1/maxLevel;	uiPower.SetLevelBack(tmppwLevel);	UpdateUpgradeCost();		}
+			tmppwLevel -= 1/maxLevel;	uiPower.SetLevelBack(tmppwLevel);	UpdateUpgradeCost();	coinsSpending -= upgradeCost;	uiCoins.text = (coinsAmount-coinsSpending).ToString();		}
 	}
 	
 	private void PWUpClick()
@@ -188,7 +188,7 @@ public class SettingsManager : MonoBehaviour
 		
 		if(tmpskLevel > skLevel)
 		{
-			coinsSpending -= upgradeCost;	uiCoins.text = (coinsAmount-coinsSpending).ToString();	tmpskLevel -= 1/maxLevel;	uiSkill.SetLevelBack(tmpskLevel);	UpdateUpgradeCost();		}
+			tmpskLevel -= 1/maxLevel;	uiSkill.SetLevelBack(tmpskLevel);	UpdateUpgradeCost();	coinsSpending -= upgradeCost;	uiCoins.text = (coinsAmount-coinsSpending).ToString();		}
 	}
 	
 	private void SKUpClick()
@@ -203,7 +203,7 @@ public class SettingsManager : MonoBehaviour
 		
 		if(tmpshLevel > shLevel)
 		{
-			coinsSpending -= upgradeCost;	uiCoins.text = (coinsAmount-coinsSpending).ToString();	tmpshLevel -= 1/maxLevel;	uiShield.SetLevelBack(tmpshLevel);	UpdateUpgradeCost();		}
+			tmpshLevel -= 1/maxLevel;	uiShield.SetLevelBack(tmpshLevel);	UpdateUpgradeCost();	coinsSpending -= upgradeCost;	uiCoins.text = (coinsAmount-coinsSpending).ToString();		}
 	}
 	
 	private void SHUpClick()
@@ -252,9 +252,6 @@ public class SettingsManager : MonoBehaviour
 	private void UpdateTurretUpgradeCost()
 	{
 		float avgLevel = (tmpsrLevel+tmpspLevel+tmprcLevel+tmpmlLevel)/4.0f;
-		// This overwrites the average just computed, so only the SR pending level drives the
-		// turret price.
-		avgLevel = tmpsrLevel;
 		turretUpgradeCost = (int)(1000.0f*level);
 		
 		// If total of parts upgrade more than the current level then longger one
@@ -271,9 +268,9 @@ public class SettingsManager : MonoBehaviour
 	{
 		if(tmpsrLevel > srLevel)
 		{
-			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 			tmpsrLevel -= 1/turretMaxLevel;						uiSR.SetLevelBack(tmpsrLevel);
 			UpdateTurretUpgradeCost();
+			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 		}
 	}
 	
@@ -291,9 +288,9 @@ public class SettingsManager : MonoBehaviour
 	{
 		if(tmpspLevel > spLevel)
 		{
-			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 			tmpspLevel -= 1/turretMaxLevel;						uiSP.SetLevelBack(tmpspLevel);
 			UpdateTurretUpgradeCost();
+			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 		}
 	}
 	
@@ -311,9 +308,9 @@ public class SettingsManager : MonoBehaviour
 	{
 		if(tmprcLevel > rcLevel)
 		{
-			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 			tmprcLevel -= 1/turretMaxLevel;						uiRC.SetLevelBack(tmprcLevel);
 			UpdateTurretUpgradeCost();
+			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 		}
 	}
 	
@@ -331,9 +328,9 @@ public class SettingsManager : MonoBehaviour
 	{
 		if(tmpmlLevel > mlLevel)
 		{
-			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 			tmpmlLevel -= 1/turretMaxLevel;						uiML.SetLevelBack(tmpmlLevel);
 			UpdateTurretUpgradeCost();
+			coinsSpending -= turretUpgradeCost;			uiCoins.text = (coinsAmount-coinsSpending).ToString();
 		}
 	}
 	
