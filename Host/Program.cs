@@ -35,6 +35,7 @@ namespace Host
                 case "app": return RemoteConsoleRoles.StartApp(args);
                 case "console": return RemoteConsoleRoles.StartConsole(args);
                 case "local": return RemoteConsoleRoles.StartLocal();
+                case "game": return GameScenes.Start();
                 default: return null;
             }
         }

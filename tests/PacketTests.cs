@@ -15,7 +15,7 @@ namespace Tests
         {
             packet.Write();
             byte[] receiveBuffer = new byte[4096];
-            new Random(1).NextBytes(receiveBuffer);
+            new System.Random(1).NextBytes(receiveBuffer);
             Array.Copy(packet._byteArrayBuffer, receiveBuffer, packet.packetSize);
 
             AbstractPacket.Type type = (AbstractPacket.Type)BitConverter.ToInt32(receiveBuffer, 0);
