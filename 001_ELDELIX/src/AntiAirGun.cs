@@ -24,7 +24,7 @@ public class AntiAirGun : MonoBehaviour {
 
 	void Start() {
 		Health = 100 + 10 * UserDB.Get( "HP" ).value;
-		firePower = 20 + 8 * UserDB.Get( "PW" ).value;
+		firePower = 200 + 80 * UserDB.Get( "PW" ).value;
 		softening = UserDB.Get( "SH" ).value / 20.0f;
 	}
 
