@@ -22,7 +22,7 @@ public static class UserDB {
 
 	public const float MaxLevel = 10;
 	public const int MaxMissionLevel = 15;
-	public const int StartCoins = 1000;
+	private const int StartCoins = 1000;
 	public static readonly string[] AirForceGrade = {
 		"Private", "Corporal", "Sergeant", "Lieutenant", "Captain",
 		"Major", "Colonel", "Brigadier", "General", "Marshal" };
