@@ -62,7 +62,8 @@ namespace Host
             bool running = true;
             while (running)
             {
-                while (running && lines.TryDequeue(out string line))
+                // One line a frame, as a player's clicks come in frames of their own.
+                if (lines.TryDequeue(out string line))
                 {
                     if (line.Trim().Length > 0) running = handleLine(line.Trim());
                 }

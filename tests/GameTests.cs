@@ -118,7 +118,9 @@ namespace Tests
             Assert.True(gun._shooting);
             game.Lines("holdfire");
             Assert.False(gun._shooting);
+            // The Shoot button fires until its release, with no mouse button held.
             gun.gameObject.SendMessage("Shoot");
+            game.Frames(5);
             Assert.True(gun._shooting);
         }
 

@@ -96,6 +96,15 @@ namespace Tests
             game.Lines("click SettingsPanel BackToMainMenu", "click Menu GotoMenuFromSettingsScreen");
             Assert.Equal((0, 2, 3, 1, 1, 2, 1), (UserDB.GetCoins(), UserDB.Get("HP").value, UserDB.Get("PW").value, UserDB.Get("SK").value, UserDB.Get("SH").value, UserDB.Get("SR").value, UserDB.Get("SP").value));
             Assert.Equal(0.8f, UserDB.GetTurretHor());
+
+            // Reopened, the screen starts from the saved purse, so leaving again spends nothing;
+            // a saved rank of 0 shows no rank name.
+            UserDB.Set("LVL", 0);
+            game.Lines("click Menu GotoSettingsScreen");
+            Assert.Contains("Coins \"0\"", game.Screen);
+            Assert.Contains("RankName \"\"", game.Screen);
+            game.Lines("click SettingsPanel BackToMainMenu");
+            Assert.Equal(0, UserDB.GetCoins());
         }
 
         [Fact]

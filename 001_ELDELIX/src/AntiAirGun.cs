@@ -11,8 +11,9 @@ public class AntiAirGun : MonoBehaviour {
 	public Transform[] _guns;
 	// The guns' pitch limits, in 0 to 360.
 	public Vector2 _gunAngle;
+	// Degrees a second.
 	public float _turretSpeed = 90;
-	public float _gunSpeed = 2;
+	public float _gunSpeed = 60;
 	public bool _shooting;
 	public float Health;
 

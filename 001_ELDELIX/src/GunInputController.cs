@@ -12,6 +12,7 @@ public class GunInputController : MonoBehaviour
 	private Vector2 _mousePos;
 	private float horizontalSensitive;
 	private float verticalSensitive;
+	private bool _mouseShooting;
 
 	private AntiAirGun antiAirGun;
 	
@@ -105,12 +106,12 @@ public class GunInputController : MonoBehaviour
 		_mousePos.x = Mathf.Clamp( _mousePos.x, -1, 1 );
 		_mousePos.y = Mathf.Clamp( _mousePos.y, -1, 1 );
 
-		// Scaled by deltaTime, so horizontalSensitive is in degrees per second.
+		// Scaled by deltaTime, so horizontalSensitive and verticalSensitive are in degrees per second.
 		antiAirGun._turret.localEulerAngles += Vector3.up * _mousePos.x * horizontalSensitive * Time.deltaTime;
 		
 		foreach( Transform gun in antiAirGun._guns )
 		{
-			float guny = gun.localEulerAngles.y + _mousePos.y * verticalSensitive;
+			float guny = gun.localEulerAngles.y + _mousePos.y * verticalSensitive * Time.deltaTime;
 			// localEulerAngles reads back in 0 to 360, so the _gunAngle limits have to be given in
 			// that range.
 			guny = Mathf.Clamp( guny, antiAirGun._gunAngle.x , antiAirGun._gunAngle.y);
@@ -121,14 +122,15 @@ public class GunInputController : MonoBehaviour
 		}
 
 
-		// Right mouse button fires while held.
+		// Right mouse button fires while held. Its release stops only the fire it started, so the
+		// Shoot button's fire goes on until ShootRelease.
 		if( Input.GetMouseButton(1) )
 		{
-			antiAirGun._shooting = true;
+			antiAirGun._shooting = _mouseShooting = true;
 		}
 		else
 		{
-			if( antiAirGun._shooting ) antiAirGun._shooting = false;
+			if( _mouseShooting ) antiAirGun._shooting = _mouseShooting = false;
 		}
 	}
 }

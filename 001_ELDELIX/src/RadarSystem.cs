@@ -42,7 +42,7 @@ public class RadarSystem : MonoBehaviour {
 		// The target must be registered. IndexOf gives -1 otherwise, and the list indexer then
 		// throws.
 		int pos = radarTargets.IndexOf( target );
-		uiRadarTargets[ pos ].gameObject.SetActive( false );
+		GameObject.Destroy( uiRadarTargets[ pos ].gameObject );
 		uiRadarTargets.RemoveAt( pos );
 		radarTargets.Remove( target );
 	}

@@ -59,6 +59,7 @@ public class SettingsManager : MonoBehaviour
 	{
 		DataDB DATA = UserDB.Get("LVL");
 		coinsAmount = UserDB.GetCoins();
+		coinsSpending = 0;
 		uiCoins.text = coinsAmount.ToString();
 		
 		if(DATA.value > 0)
@@ -93,8 +94,8 @@ public class SettingsManager : MonoBehaviour
 		tmpskLevel = skLevel = tmpSK.value/(float)maxLevel;
 		tmpshLevel = shLevel = tmpSH.value/(float)maxLevel;
 		
-		// Unlike InitProfile, there is no guard here, so a LVL value of 0 would index -1.
-		uiRankName.text = UserDB.AirForceGrade[tmpLVL.value-1];
+		// As in InitProfile, a LVL value of 0 shows no rank instead of indexing -1.
+		uiRankName.text = tmpLVL.value > 0 ? UserDB.AirForceGrade[tmpLVL.value-1] : string.Empty;
 		uiLevel.fillAmount = level;
 		
 		uiHP.SetTitle(tmpHP.longText);

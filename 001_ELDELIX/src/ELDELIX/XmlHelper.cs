@@ -34,9 +34,15 @@ namespace ELDELIX
 			settings.DtdProcessing = DtdProcessing.Prohibit;
 			settings.XmlResolver = null;
 			XmlReader reader = XmlReader.Create( tr, settings );
-			obj = (T)serializer.Deserialize( reader );
-			reader.Close();
-			tr.Close();
+			try
+			{
+				obj = (T)serializer.Deserialize( reader );
+			}
+			finally
+			{
+				reader.Close();
+				tr.Close();
+			}
 			
 			return obj;
 		}
