@@ -41,6 +41,39 @@ namespace Tests
             Assert.DoesNotContain("off the main thread", harness.LogTexts());
         }
 
+        /// <summary>
+        /// TCP keeps no packet bounds: two packets in one write, and one long packet in two, all
+        /// arrive whole, at a hosting console and at a hosting app.
+        /// </summary>
+        [Fact]
+        public void PacketsThatShareOrSplitAReceiveArriveWhole()
+        {
+            using RemoteConsoleHarness harness = new RemoteConsoleHarness();
+            harness.console.StartHost(harness.port);
+            int appPort = RemoteConsoleHarness.FreePort();
+            SRemoteConsole.StartHost(appPort);
+            string longText = new string('x', 6000);
+            byte[] logs = Packet(new LogPacket { data = { logContent = "one" } }).Concat(Packet(new LogPacket { data = { logContent = "two" } })).ToArray();
+            byte[] longLog = Packet(new LogPacket { data = { logContent = longText } });
+            byte[] commands = Packet(new CommandPacket { command = "spawn" }).Concat(Packet(new CommandPacket { command = "reset" })).ToArray();
+            using System.Net.Sockets.TcpClient toConsole = new System.Net.Sockets.TcpClient("127.0.0.1", harness.port);
+            using System.Net.Sockets.TcpClient toApp = new System.Net.Sockets.TcpClient("127.0.0.1", appPort);
+            toConsole.Client.Send(logs);
+            toConsole.Client.Send(longLog, 0, 100, 0);
+            toApp.Client.Send(commands);
+            harness.PumpFor(200);
+            toConsole.Client.Send(longLog, 100, longLog.Length - 100, 0);
+            harness.Pump(() => harness.logs.Count >= 3 && harness.appCommands.Count >= 2);
+            Assert.Equal(new[] { "one", "two", longText }, harness.LogTexts());
+            Assert.Equal(new[] { "spawn", "reset" }, harness.appCommands);
+        }
+
+        private static byte[] Packet(AbstractPacket packet)
+        {
+            packet.Write();
+            return packet._byteArrayBuffer;
+        }
+
         private static void RunOnAnotherThread(Action action)
         {
             Thread thread = new Thread(() => action());
@@ -116,8 +149,12 @@ namespace Tests
             Assert.Equal(Environment.ProcessorCount, info.processorCount);
             Assert.False(string.IsNullOrEmpty(info.operatingSystem));
 
-            // Frames of 0.5 s: 2 frames per second, and a report each 10 s.
+            // Frames of 0.5 s: 2 frames per second, and a report each 10 s; a few frames with the
+            // game paused by its time scale leave the frame rate a number.
             float startS = Time.realtimeSinceStartup;
+            Time.timeScale = 0;
+            harness.Pump(() => Time.realtimeSinceStartup - startS > 2, 0.5f);
+            Time.timeScale = 1;
             harness.Pump(() => Time.realtimeSinceStartup - startS > 25, 0.5f);
             Assert.InRange(harness.profiles.Count, 2, 3);
             ProfileInfoData profile = harness.profiles.Last();

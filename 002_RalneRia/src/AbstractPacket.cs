@@ -111,6 +111,35 @@ namespace RalneRia
             Array.Copy(byteArray_, _byteArrayBuffer, packetSize);
         }
 
+        /// <summary>
+        /// 앞서 남은 byte에 이번에 수신한 byte를 이어, 완성된 Packet마다 onPacket_을 부르고 남은 byte를 돌려줍니다.
+        /// TCP는 Packet 경계를 지키지 않으므로, 한 번의 수신에 여러 Packet이나 Packet의 일부가 옵니다.
+        /// </summary>
+        public static byte[] SplitPackets(byte[] pendingByteArray_, byte[] receiveByteArray_, int receiveSize_, Action<byte[]> onPacket_)
+        {
+            byte[] byteArray = new byte[pendingByteArray_.Length + receiveSize_];
+            Array.Copy(pendingByteArray_, byteArray, pendingByteArray_.Length);
+            Array.Copy(receiveByteArray_, 0, byteArray, pendingByteArray_.Length, receiveSize_);
+
+            int offset = 0;
+            while (byteArray.Length - offset >= HEADER_SIZE)
+            {
+                int size = BitConverter.ToInt32(byteArray, offset + 4);
+                if (size < HEADER_SIZE || byteArray.Length - offset < size)
+                {
+                    break;
+                }
+                byte[] packetByteArray = new byte[size];
+                Array.Copy(byteArray, offset, packetByteArray, 0, size);
+                onPacket_(packetByteArray);
+                offset += size;
+            }
+
+            byte[] restByteArray = new byte[byteArray.Length - offset];
+            Array.Copy(byteArray, offset, restByteArray, 0, restByteArray.Length);
+            return restByteArray;
+        }
+
         protected void _WriteInt32(int value_)
         {
             _writer.Write(value_);

@@ -41,6 +41,7 @@ namespace RalneRia
                 // 4096 bytes.
                 socket = null;
                 bufferByteArray = new byte[4096];
+                pendingByteArray = new byte[0];
             }
             /// <summary>
             /// 연결 소켓
@@ -57,6 +58,15 @@ namespace RalneRia
             /// </summary>
             /// <value>The buffer byte array.</value>
             public byte[] bufferByteArray
+            {
+                get;
+                set;
+            }
+
+            /// <summary>
+            /// 아직 Packet을 이루지 못한 수신 데이터
+            /// </summary>
+            public byte[] pendingByteArray
             {
                 get;
                 set;
@@ -97,6 +107,7 @@ namespace RalneRia
             serverIPAddress = ipAdress_;
             connectPort = port_;
 
+            Socket socketConnect = null;
             try
             {
                 // START_CONNECT_SERVER is forwarded to listeners but leaves _connectState
@@ -105,9 +116,10 @@ namespace RalneRia
 
                 _SystemLog(string.Format("CONNECT_START : {0}:{1}", serverIPAddress, connectPort));
 
-                Socket socketConnect = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                socketConnect = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 // IPAddress.Parse throws FormatException for anything that is not a literal IP,
-                // such as a host name. The catch below then shuts down and returns false.
+                // such as a host name. The catch below then closes the socket, shuts down and
+                // returns false.
                 IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(serverIPAddress), connectPort);
 
                 SyncState syncState = new SyncState();
@@ -121,6 +133,10 @@ namespace RalneRia
             {
                 _SystemLog(string.Format("CONNECT_EXCEPTION \n {0}", exception.ToString()));
                 _SystemLog("Please Check IP or Port or Firewall");
+                if (socketConnect != null)
+                {
+                    socketConnect.Close();
+                }
                 this.ShoutDown();
                 return false;
             }
@@ -175,13 +191,14 @@ namespace RalneRia
                 {
                     // EndConnect throws if the connection failed. The first receive is started
                     // before _socketClient is assigned, so a failure in either step leaves
-                    // _socketClient null.
+                    // _socketClient null, and the attempted socket is closed here.
                     syncState.socket.EndConnect(asyncResult_);
                     syncState.socket.BeginReceive(syncState.bufferByteArray, 0, syncState.bufferByteArray.Length, 0, new AsyncCallback(_ReceiveCallback), syncState);
                 }
                 catch (Exception exception)
                 {
                     _SystemLog(string.Format("CONNECT_EXCEPTION \n {0}", exception.ToString()));
+                    syncState.socket.Close();
                     ShoutDown();
                     return;
                 }
@@ -194,7 +211,7 @@ namespace RalneRia
                 // The endpoint text is built only when someone listens for system logs.
                 if (delegateOnSystemLog != null)
                 {
-                    IPEndPoint ipEndPoint = _socketClient.RemoteEndPoint as IPEndPoint;
+                    IPEndPoint ipEndPoint = syncState.socket.RemoteEndPoint as IPEndPoint;
                     string remoteEndPoint = string.Empty;
                     if (ipEndPoint != null)
                     {
@@ -228,10 +245,10 @@ namespace RalneRia
 
                     if (receiveSize > 0)
                     {
-                        // The handler gets the shared buffer array itself. The next BeginReceive
-                        // refills that same array, so a handler that keeps the data must copy it
-                        // before returning.
-                        OnReceive(syncState.bufferByteArray);
+                        // The handler gets each whole packet as an array of its own, as the next
+                        // BeginReceive refills the shared buffer; a packet's unfinished part waits
+                        // for the next receive.
+                        syncState.pendingByteArray = AbstractPacket.SplitPackets(syncState.pendingByteArray, syncState.bufferByteArray, receiveSize, OnReceive);
 
                         syncState.socket.BeginReceive(syncState.bufferByteArray, 0, syncState.bufferByteArray.Length, 0, new AsyncCallback(_ReceiveCallback), syncState);
                     }
@@ -242,13 +259,7 @@ namespace RalneRia
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e);
-                    // A connection that this side closed has nothing left to clean up.
-                    SocketException socketException = e as SocketException;
-                    if (socketException != null && socketException.SocketErrorCode != SocketError.OperationAborted)
-                    {
-                        ShoutDown();
-                    }
+                    _ShoutDownOnBrokenConnection(e);
                 }
             }
         }
@@ -261,16 +272,18 @@ namespace RalneRia
         {
             try
             {
-                if (_socketClient != null)
+                // The field is read once, as a receive callback can shut down at the same time.
+                Socket socketClient = _socketClient;
+                if (socketClient != null)
                 {
                     // The socket is the async state, and size_ bytes are sent from offset 0. Calls
                     // made while not connected are ignored.
-                    _socketClient.BeginSend(byteArray_, 0, size_, 0, new AsyncCallback(_SendCallback), _socketClient);
+                    socketClient.BeginSend(byteArray_, 0, size_, 0, new AsyncCallback(_SendCallback), socketClient);
                 }
             }
             catch (Exception e)
             {
-                Debug.LogException(e);
+                _ShoutDownOnBrokenConnection(e);
             }
         }
 
@@ -295,8 +308,22 @@ namespace RalneRia
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e);
+                    _ShoutDownOnBrokenConnection(e);
                 }
+            }
+        }
+
+        /// <summary>
+        /// A connection that this side closed has nothing left to clean up; a broken one is shut
+        /// down.
+        /// </summary>
+        private void _ShoutDownOnBrokenConnection(Exception exception_)
+        {
+            Debug.LogException(exception_);
+            SocketException socketException = exception_ as SocketException;
+            if (socketException != null && socketException.SocketErrorCode != SocketError.OperationAborted)
+            {
+                ShoutDown();
             }
         }
 

@@ -50,7 +50,13 @@ namespace RalneRia {
 		}
 
 		public void ShoutDown() {
-			foreach ( ClientInfoData clientInfoData in _clientInfoList.ToArray() ) {
+			ClientInfoData[] clientInfoDataArray;
+			// Pool threads add and remove clients, so the list is read and changed under its lock.
+			lock ( _clientInfoList ) {
+				clientInfoDataArray = _clientInfoList.ToArray();
+				_clientInfoList.Clear();
+			}
+			foreach ( ClientInfoData clientInfoData in clientInfoDataArray ) {
 				if ( clientInfoData.socket == null ) {
 					continue;
 				}
@@ -62,7 +68,6 @@ namespace RalneRia {
 				}
 				clientInfoData.socket.Close();
 			}
-			_clientInfoList.Clear();
 			
 			if ( _socketServer != null ) {
 				try {
@@ -99,7 +104,9 @@ namespace RalneRia {
 						ClientInfoData clientInfoData = new ClientInfoData();
 						clientInfoData.socket = clientSocket;
 
-						_clientInfoList.Add( clientInfoData );
+						lock ( _clientInfoList ) {
+							_clientInfoList.Add( clientInfoData );
+						}
 					
 						_ProcessNetworkEvent( NetworkEventType.COMPLETE_ACCEPT_CLIENT );
 					
@@ -128,7 +135,7 @@ namespace RalneRia {
 				try {
 					Int32 _receiveSize = clientInfoData.socket.EndReceive( _asyncResult );
 					if ( _receiveSize > 0 ) {
-						OnReceive( clientInfoData.byteArray );
+						clientInfoData.pendingByteArray = AbstractPacket.SplitPackets( clientInfoData.pendingByteArray, clientInfoData.byteArray, _receiveSize, OnReceive );
 						clientInfoData.socket.BeginReceive( clientInfoData.byteArray, 0, clientInfoData.byteArray.Length, 0, new AsyncCallback( _ReceiveCallback ), clientInfoData );
 					}
 					else {
@@ -136,12 +143,7 @@ namespace RalneRia {
 					}
 				}
 				catch( Exception exception ) {
-					Debug.LogException( exception );
-					// A connection that this side closed has nothing left to clean up.
-					SocketException socketException = exception as SocketException;
-					if ( socketException != null && socketException.SocketErrorCode != SocketError.OperationAborted ) {
-						_RemoveClient( clientInfoData );
-					}
+					_RemoveBrokenClient( clientInfoData, exception );
 				}
 			}
 		}
@@ -154,8 +156,10 @@ namespace RalneRia {
 
 		public void SendToAllClients( Byte[] byteArray_, int _size ) {
 			try {
-				foreach ( ClientInfoData clientInfoData in _clientInfoList ) {
-					clientInfoData.socket.BeginSend( byteArray_, 0, _size, 0, new AsyncCallback( _SendCallback ), clientInfoData );
+				lock ( _clientInfoList ) {
+					foreach ( ClientInfoData clientInfoData in _clientInfoList ) {
+						clientInfoData.socket.BeginSend( byteArray_, 0, _size, 0, new AsyncCallback( _SendCallback ), clientInfoData );
+					}
 				}
 			}
 			catch( Exception exception ) {
@@ -166,13 +170,27 @@ namespace RalneRia {
 		private void _SendCallback( IAsyncResult _asyncResult ) {
 			ClientInfoData clientInfoData = _asyncResult.AsyncState as ClientInfoData;
 			if ( clientInfoData != null ) {
-				Int32 _sendSize = clientInfoData.socket.EndSend( _asyncResult );
-				if ( _sendSize <= 0 ) {
-					_RemoveClient( clientInfoData );
+				try {
+					Int32 _sendSize = clientInfoData.socket.EndSend( _asyncResult );
+					if ( _sendSize <= 0 ) {
+						_RemoveClient( clientInfoData );
+					}
+				}
+				catch( Exception exception ) {
+					_RemoveBrokenClient( clientInfoData, exception );
 				}
 			}
 		}
 		
+		private void _RemoveBrokenClient( ClientInfoData _clientInfoData, Exception _exception ) {
+			Debug.LogException( _exception );
+			// A connection that this side closed has nothing left to clean up.
+			SocketException socketException = _exception as SocketException;
+			if ( socketException != null && socketException.SocketErrorCode != SocketError.OperationAborted ) {
+				_RemoveClient( _clientInfoData );
+			}
+		}
+
 		private void _RemoveClient( ClientInfoData _clientInfoData ) {
 			if ( _clientInfoData != null ) {
 				if ( delegateOnSystemLog != null ) {
@@ -191,7 +209,9 @@ namespace RalneRia {
 				}
 				_clientInfoData.socket.Close();
 				
-				_clientInfoList.Remove( _clientInfoData );
+				lock ( _clientInfoList ) {
+					_clientInfoList.Remove( _clientInfoData );
+				}
 				
 				_ProcessNetworkEvent( NetworkEventType.DISCONNECT_CLIENT );
 			}

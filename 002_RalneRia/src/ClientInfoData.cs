@@ -8,10 +8,12 @@ namespace RalneRia {
 		public Int32 clinetID { get; private set; }
 		public Socket socket { get; set; }
 		public Byte[] byteArray { get; private set; }
+		public Byte[] pendingByteArray { get; set; }
 		
 		public ClientInfoData() : base() {
 			clinetID = _instanceCount++;
 			byteArray = new Byte[4096];
+			pendingByteArray = new Byte[0];
 			
 			if ( _instanceCount >= Int32.MaxValue ) {
 				_instanceCount = 0;

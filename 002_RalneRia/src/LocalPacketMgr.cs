@@ -63,14 +63,21 @@ namespace RalneRia
         /// </summary>
         public void AddEditorPacket(byte[] packetByteArray_)
         {
-            _editorByteArrayList.Add(packetByteArray_);
+            // Editor packets go the other way, under the same lock on their own list.
+            lock (_editorByteArrayList)
+            {
+                _editorByteArrayList.Add(packetByteArray_);
+            }
         }
         /// <summary>
         /// Editor Packet을 비운다.
         /// </summary>
         public void ClearEditorPacket()
         {
-            _editorByteArrayList.Clear();
+            lock (_editorByteArrayList)
+            {
+                _editorByteArrayList.Clear();
+            }
         }
 
         /// <summary>
@@ -107,9 +114,9 @@ namespace RalneRia
         {
             get
             {
-                // The instance is created on first access and kept for the life of the process.
-                // Queued packets therefore outlive a restart of SRemoteConsole until they are
-                // cleared.
+                // The instance is created with the class, so both threads see the same one, and
+                // kept for the life of the process. Queued packets therefore outlive a restart of
+                // SRemoteConsole until they are cleared.
                 if (_instance != null)
                     return _instance;
                 else
@@ -117,7 +124,7 @@ namespace RalneRia
             }
         }
 
-		private static LocalPacketMgr _instance = null;
+		private static LocalPacketMgr _instance = new LocalPacketMgr();
         private List<byte[]> _applicationByteArrayList = new List<byte[]>();
         private List<byte[]> _editorByteArrayList = new List<byte[]>();
     }

@@ -38,6 +38,7 @@ namespace RalneRia {
 		public SConsoleNetwork( SConsoleType consoleType_ ) {
 			_consoleType = consoleType_;
 			consoleNetworkType = SConsoleNetworkType.LOCAL;
+			profileRefreshIntervalTimeS = SVersionDefine.PROFILE_REFRESH_INTERVAL_TIME_S;
 		}
 		
 		private Boolean _requestSendSystemInfo = false;
@@ -52,6 +53,9 @@ namespace RalneRia {
 			_requestSendSystemInfo = false;
 			consoleNetworkType = SConsoleNetworkType.REMOTE;
 
+			if ( _socketServer != null ) {
+				_socketServer.ShoutDown();
+			}
 			_socketServer = new AsyncSocketServer();
 			_socketServer.delegateOnReceive			= _DelegateOnReceive;
 			_socketServer.delegateOnSystemLog		= _DelegateOnSystemLog;
@@ -327,6 +331,7 @@ namespace RalneRia {
 							_canStep = false;
 							break;
 						}
+						System.Threading.Thread.Sleep( 1 );
 					}
 				}
 			}
@@ -334,10 +339,12 @@ namespace RalneRia {
 			// Local
 			switch ( _consoleType ) {
 				case SConsoleType.APPLICATION:{
-					foreach( Byte[] byteArray in LocalPacketMgr.Instance.editorByteArrayList ) {
-						_DelegateOnReceive( byteArray );
+					lock( LocalPacketMgr.Instance.editorByteArrayList ) {
+						foreach( Byte[] byteArray in LocalPacketMgr.Instance.editorByteArrayList ) {
+							_DelegateOnReceive( byteArray );
+						}
+						LocalPacketMgr.Instance.ClearEditorPacket();
 					}
-					LocalPacketMgr.Instance.ClearEditorPacket();
 					break;
 				}
 				
@@ -346,8 +353,8 @@ namespace RalneRia {
 						foreach( Byte[] byteArray in LocalPacketMgr.Instance.applicationByteArrayList ) {
 							_DelegateOnReceive( byteArray );
 						}
+						LocalPacketMgr.Instance.ClearApplicationPacket();
 					}
-					LocalPacketMgr.Instance.ClearApplicationPacket();
 					break;
 				}
 			}

@@ -284,14 +284,14 @@ namespace RalneRia
                 if (_consoleNetwork != null)
                 {
                     // accumulate frame per second
-                    _accumulateTimeS += Time.timeScale / Time.deltaTime;
-                    // Each frame adds timeScale / deltaTime. For example, 1 / 0.02 adds 50.
+                    _accumulateTimeS += 1.0f / Time.unscaledDeltaTime;
+                    // Each frame adds 1 / unscaledDeltaTime, which a time scale of 0 leaves
+                    // defined. For example, 1 / 0.02 adds 50.
                     // Divided by _frameCount this gives an average frame rate. Neither total is
                     // ever reset, so the average covers every frame since the network was set.
                     _frameCount++;
 
                     float interval = _consoleNetwork.profileRefreshIntervalTimeS;
-                    interval = 10.0f; // 테스는 10으로 대체함.
                     // realtimeSinceStartup ignores timeScale, so profile reports keep coming while
                     // the game is paused or slowed.
                     if (_lastSendProfileTimeS + interval < Time.realtimeSinceStartup)

@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1.0f;
         public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
@@ -17,6 +18,7 @@ namespace UnityEngine
         {
             frameCount++;
             realtimeSinceStartup += realDeltaTime;
+            unscaledDeltaTime = realDeltaTime;
             deltaTime = realDeltaTime * timeScale;
         }
     }
