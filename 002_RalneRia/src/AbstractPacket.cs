@@ -102,7 +102,7 @@ namespace RalneRia
         }
 
         /// <summary>
-        /// 수신 버퍼는 재사용되므로, Header가 기록한 크기만큼 복사합니다.
+        /// 받은 byte 배열에서 Header가 기록한 크기만큼 복사합니다.
         /// </summary>
         public void CopyFrom(byte[] byteArray_)
         {
