@@ -50,6 +50,9 @@ namespace Tests
             for (int frame = 0; plane.gameObject.activeSelf; frame++)
             {
                 Assert.True(frame < 600, "the plane was not destroyed");
+                // The gun hits every plane in its line, so another plane there is set across from it.
+                foreach (WWWarPlane other in Alive().Where(other => other != plane && Math.Abs((Bearing(other.transform.position) - Bearing(plane.transform.position) + 540) % 360 - 180) < 10))
+                    other.transform.position = new Vector3(-other.transform.position.x, other.transform.position.y, -other.transform.position.z);
                 float diff = (Bearing(plane.transform.position) - Heading() + 540) % 360 - 180;
                 game.Lines(FormattableString.Invariant($"stick {Math.Clamp(diff / 20, -1, 1)} 0"), Math.Abs(diff) < 2 ? "fire" : "holdfire");
             }
