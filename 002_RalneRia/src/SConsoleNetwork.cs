@@ -38,7 +38,6 @@ namespace RalneRia {
 		public SConsoleNetwork( SConsoleType consoleType_ ) {
 			_consoleType = consoleType_;
 			consoleNetworkType = SConsoleNetworkType.LOCAL;
-			profileRefreshIntervalTimeS = SVersionDefine.PROFILE_REFRESH_INTERVAL_TIME_S;
 		}
 		
 		private Boolean _requestSendSystemInfo = false;

@@ -292,6 +292,7 @@ namespace RalneRia
                     _frameCount++;
 
                     float interval = _consoleNetwork.profileRefreshIntervalTimeS;
+                    interval = 10.0f; // 테스는 10으로 대체함.
                     // realtimeSinceStartup ignores timeScale, so profile reports keep coming while
                     // the game is paused or slowed.
                     if (_lastSendProfileTimeS + interval < Time.realtimeSinceStartup)
