@@ -91,8 +91,7 @@ namespace RalneRia
         /// </summary>
 		public AsyncSocketClient()
         {
-            // This is the same value as SConsoleNetworkUtil.DEFAULT_PORT.
-            connectPort = 27889;
+            connectPort = SConsoleNetworkUtil.DEFAULT_PORT;
         }
 
         /// <summary>
@@ -101,7 +100,7 @@ namespace RalneRia
         /// <returns><c>true</c> if this instance connect server the specified ipAdress_ port_; otherwise, <c>false</c>.</returns>
         /// <param name="ipAdress_">Ip adress_.</param>
         /// <param name="port_">Port_.</param>
-        public bool ConnectServer(string ipAdress_, int port_ = 27889)
+        public bool ConnectServer(string ipAdress_, int port_ = SConsoleNetworkUtil.DEFAULT_PORT)
         {
             // 서버 정보 할당
             serverIPAddress = ipAdress_;

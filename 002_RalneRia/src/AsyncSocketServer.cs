@@ -17,11 +17,11 @@ namespace RalneRia {
 		public int maxConncetCount { get; private set; }
 
 		public AsyncSocketServer() : base() {
-			connectPort = 27889;
-			maxConncetCount = 10;
+			connectPort = SConsoleNetworkUtil.DEFAULT_PORT;
+			maxConncetCount = SConsoleNetworkUtil.DEFAULT_MAX_CONNECTION;
 		}
 
-		public Boolean StartServer( int _connectPort = 27889, int _maxConnection = 10 ) {
+		public Boolean StartServer( int _connectPort = SConsoleNetworkUtil.DEFAULT_PORT, int _maxConnection = SConsoleNetworkUtil.DEFAULT_MAX_CONNECTION ) {
 			connectPort = _connectPort;
 			maxConncetCount = _maxConnection;
 

@@ -48,7 +48,7 @@ namespace RalneRia {
 			consoleNetworkType = SConsoleNetworkType.LOCAL;
 		}
 
-		public void StartHost( int _connectPort = 27889, int _maxConnection = 10 ) {
+		public void StartHost( int _connectPort = SConsoleNetworkUtil.DEFAULT_PORT, int _maxConnection = SConsoleNetworkUtil.DEFAULT_MAX_CONNECTION ) {
 			_requestSendSystemInfo = false;
 			consoleNetworkType = SConsoleNetworkType.REMOTE;
 
@@ -69,7 +69,7 @@ namespace RalneRia {
 			sendCommandCount = 0;
 		}
 		
-		public void StartClient( String _ipAdress, Int32 _port = 27889 ) {
+		public void StartClient( String _ipAdress, Int32 _port = SConsoleNetworkUtil.DEFAULT_PORT ) {
 			_requestSendSystemInfo = false;
 			consoleNetworkType = SConsoleNetworkType.REMOTE;
 

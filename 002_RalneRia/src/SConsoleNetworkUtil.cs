@@ -21,8 +21,7 @@ namespace RalneRia
         // ===================================
         public const int DEFAULT_PORT = 27889;
         /// <summary>
-        /// The maximum connection count is passed to StartHost. DEFAULT_PORT is also written out as
-        /// 27889 in AsyncSocketClient, so change both together.
+        /// The maximum connection count is passed to StartHost.
         /// </summary>
         public const int DEFAULT_MAX_CONNECTION = 10;
 
