@@ -78,7 +78,7 @@ namespace RalneRia
 
 
         // ===================================
-        // • 1. Initialized
+        // • Initialized
         // ===================================
         /// <summary>
         /// Local로 Editor와 통신이 필요할 경우 해당 메소드를 통해 구동시킵니다.
@@ -215,9 +215,8 @@ namespace RalneRia
                 return;
             }
 
-            int skipStackFrameOnCallback = DEFAULT_SKIP_STACK_FRAME_COUNT_ON_CALLBACK;
             // Unity supplies the message as condition and also supplies its own stack trace.
-            _consoleNetwork.SendLog(type_, condition_, stackTrace_, skipStackFrameOnCallback, null);
+            _consoleNetwork.SendLog(type_, condition_, stackTrace_, DEFAULT_SKIP_STACK_FRAME_COUNT_ON_CALLBACK, null);
         }
 
         /// <summary>
@@ -301,7 +300,7 @@ namespace RalneRia
 
                         // send packet : game info
                         ProfileInfoData profileInfoData = new ProfileInfoData();
-                        profileInfoData.framePerSecond = (float)_accumulateTimeS / (float)_frameCount;
+                        profileInfoData.framePerSecond = _accumulateTimeS / _frameCount;
                         // Profiler.usedHeapSize is a uint, which matches the packet field and its
                         // UInt32 encoding.
                         profileInfoData.usedHeapSize = Profiler.usedHeapSize;
