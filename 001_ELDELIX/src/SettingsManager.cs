@@ -86,13 +86,11 @@ public class SettingsManager : MonoBehaviour
 		DataDB tmpSK = UserDB.Get("SK");
 		DataDB tmpSH = UserDB.Get("SH");
 
-		// The cast to float keeps this from being integer division, e.g. 3/10 stays 0.3 instead of
-		// 0.
-		level = tmpLVL.value/(float)maxLevel;
-		tmphpLevel = hpLevel = tmpHP.value/(float)maxLevel;
-		tmppwLevel = pwLevel = tmpPW.value/(float)maxLevel;
-		tmpskLevel = skLevel = tmpSK.value/(float)maxLevel;
-		tmpshLevel = shLevel = tmpSH.value/(float)maxLevel;
+		level = tmpLVL.value/maxLevel;
+		tmphpLevel = hpLevel = tmpHP.value/maxLevel;
+		tmppwLevel = pwLevel = tmpPW.value/maxLevel;
+		tmpskLevel = skLevel = tmpSK.value/maxLevel;
+		tmpshLevel = shLevel = tmpSH.value/maxLevel;
 		
 		// As in InitProfile, a LVL value of 0 shows no rank instead of indexing -1.
 		uiRankName.text = tmpLVL.value > 0 ? UserDB.AirForceGrade[tmpLVL.value-1] : string.Empty;
@@ -226,7 +224,7 @@ public class SettingsManager : MonoBehaviour
 		
 		DataDB tmpSR = UserDB.Get("SR");	DataDB tmpSP = UserDB.Get("SP");	DataDB tmpRC = UserDB.Get("RC");	DataDB tmpML = UserDB.Get("ML");
 		
-		tmpsrLevel = srLevel = tmpSR.value/(float)turretMaxLevel;	tmpspLevel = spLevel = tmpSP.value/(float)turretMaxLevel;		tmprcLevel = rcLevel = tmpRC.value/(float)turretMaxLevel;		tmpmlLevel = mlLevel = tmpML.value/(float)turretMaxLevel;	
+		tmpsrLevel = srLevel = tmpSR.value/turretMaxLevel;	tmpspLevel = spLevel = tmpSP.value/turretMaxLevel;		tmprcLevel = rcLevel = tmpRC.value/turretMaxLevel;		tmpmlLevel = mlLevel = tmpML.value/turretMaxLevel;	
 		
 		uiSR.SetTitle(tmpSR.longText);	uiSP.SetTitle(tmpSP.longText);	uiRC.SetTitle(tmpRC.longText);	uiML.SetTitle(tmpML.longText);
 
