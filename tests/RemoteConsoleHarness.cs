@@ -53,7 +53,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// The app hosts and the console connects, as in R1.
+        /// The app hosts and the console connects.
         /// </summary>
         public void ConnectAppHostedConsole()
         {
